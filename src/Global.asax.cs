@@ -1,0 +1,67 @@
+using System;
+using System.Web;
+using System.Web.SessionState;
+
+namespace WelteLio
+{
+	/// <summary>
+	/// Global 的摘要说明。
+	/// </summary>
+	public class Global : System.Web.HttpApplication
+	{
+		/// <summary>
+		/// No application or session event does any work. Login state lives only in the session
+		/// keys that Logon sets.
+		/// </summary>
+		public Global()
+		{
+			InitializeComponent();
+		}	
+		
+		protected void Application_Start(Object sender, EventArgs e)
+		{
+
+		}
+ 
+		protected void Session_Start(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_BeginRequest(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_EndRequest(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_AuthenticateRequest(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_Error(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Session_End(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_End(Object sender, EventArgs e)
+		{
+
+		}
+			
+		#region Web 窗体设计器生成的代码
+		private void InitializeComponent()
+		{    
+		}
+		#endregion
+	}
+}
