@@ -1,6 +1,4 @@
 using System;
-using WelteLio.Common;
-using WelteLio.DataAccess;
 using WelteLio.BusinessRule;
 
 namespace WelteLio.Browse

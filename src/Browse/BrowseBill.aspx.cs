@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using WelteLio.Common;
 using WelteLio.BusinessRule;
-using WelteLio.DataAccess;
 
 namespace WelteLio.Browse
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Web;
-using WelteLio.DataAccess;
-using WelteLio.Common;
 using WelteLio.BusinessRule;
 
 namespace WelteLio.Browse

@@ -1,5 +1,4 @@
 using System;
-using WelteLio.Browse.CaseControl;
 using WelteLio.BusinessRule;
 
 

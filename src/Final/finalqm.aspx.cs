@@ -23,7 +23,7 @@ namespace WelteLio.Final
 			{
 				FlowRule myRule = new FlowRule();
 				PubRule pr = new PubRule();
-				string sPage = pr.DeCode(Session["wzpage"].ToString());                
+				System.Collections.ArrayList sPage = pr.DeCode(Session["wzpage"].ToString());                
 				if (sPage.IndexOf("MainQueryFrame")<0)
 				{
 					Response.Write("你无权查看该页！");

@@ -27,7 +27,7 @@ namespace WelteLio.Final
 			Response.Write("<frameset cols='120,16,*'  frameborder='NO' border='0' id=oa_frame>");
 			Response.Write("<frame name=leftarea src='menu1.htm' MARGINWIDTH=0 MARGINHEIGHT=0 SCROLLING='NO' noresize>" );
 			Response.Write("<frame name=middleframe src='sh.htm' scrolling='NO' frameborder='NO' noresize>" );
-			Response.Write("<frame name=main src='vote.aspx' MARGINWIDTH=0 MARGINHEIGHT=0 SCROLLING='NO' noresize>" );
+			Response.Write("<frame name=main src='final.aspx' MARGINWIDTH=0 MARGINHEIGHT=0 SCROLLING='NO' noresize>" );
 			Response.Write( "</frameset>");
 			Response.Write("</HTML>");
 			Response.End();

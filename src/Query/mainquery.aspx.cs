@@ -29,7 +29,7 @@ namespace WelteLio.Query
 			if(!IsPostBack)
 			{
 				PubRule pr=new PubRule();
-				string sPage=pr.DeCode(Session["wzpage"].ToString());
+				ArrayList sPage=pr.DeCode(Session["wzpage"].ToString());
 				if(sPage.IndexOf("MainQueryFrame")<0)
 				{
 					Response.Write("你无权查看该页！");

@@ -1,0 +1,1 @@
+<%@ Page language="c#" Codebehind="main.aspx.cs" AutoEventWireup="false" Inherits="WelteLio.Final.Main" %>
