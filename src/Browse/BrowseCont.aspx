@@ -1,0 +1,1 @@
+<%@ Page language="c#" Codebehind="BrowseCont.aspx.cs" AutoEventWireup="false" Inherits="WelteLio.Browse.BrowseCont" %>

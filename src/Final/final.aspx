@@ -1,0 +1,29 @@
+<%@ Page language="c#" Codebehind="final.aspx.cs" AutoEventWireup="false" Inherits="WelteLio.Final.Final" %>
+<!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN">
+<HTML>
+	<HEAD>
+		<title>定稿</title>
+		<meta http-equiv="Content-Type" content="text/html; charset=utf-8">
+	</HEAD>
+	<body>
+		<form id="Form1" method="post" runat="server">
+			<asp:DataGrid id="DataGrid1" runat="server" AutoGenerateColumns="False" AllowPaging="True" PageSize="10" Width="100%">
+				<Columns>
+					<asp:BoundColumn DataField="contno" HeaderText="评审号"></asp:BoundColumn>
+					<asp:BoundColumn DataField="contname" HeaderText="文件名称"></asp:BoundColumn>
+					<asp:BoundColumn DataField="conttype" HeaderText="文件类型"></asp:BoundColumn>
+					<asp:BoundColumn DataField="ssbm" HeaderText="部门"></asp:BoundColumn>
+					<asp:BoundColumn DataField="drawername" HeaderText="起草人"></asp:BoundColumn>
+					<asp:BoundColumn DataField="statename" HeaderText="状态"></asp:BoundColumn>
+					<asp:TemplateColumn HeaderText="文件编号">
+						<ItemTemplate>
+							<asp:TextBox id="TextBox1" runat="server"></asp:TextBox>
+						</ItemTemplate>
+					</asp:TemplateColumn>
+					<asp:ButtonColumn Text="发送" ButtonType="PushButton" CommandName="send"></asp:ButtonColumn>
+				</Columns>
+				<PagerStyle Mode="NumericPages"></PagerStyle>
+			</asp:DataGrid>
+		</form>
+	</body>
+</HTML>
