@@ -11,6 +11,7 @@ fcgiport=${WELTE_FASTCGI_PORT:-9000}
 db=${WELTE_DB:-$top/data/welte.db}
 sqlport=$(grep -o 'Data Source=127.0.0.1,[0-9]*' "$top/src/Connection.xml" | grep -o '[0-9]*$')
 run=$(mktemp -d /tmp/welte-run.XXXXXX)
+chmod 755 "$run"
 mkdir -p "$(dirname "$db")"
 
 for p in "$port" "$fcgiport" "$sqlport"; do

@@ -32,7 +32,7 @@ namespace SqlServerStandIn
 			{
 				new SqliteCommand("PRAGMA journal_mode=WAL",c).ExecuteNonQuery();
 				for(int i=2;create && i<args.Length;i++)
-					new SqliteCommand(Translate(File.ReadAllText(args[i])),c).ExecuteNonQuery();
+					new SqliteCommand(Schema(File.ReadAllText(args[i])),c).ExecuteNonQuery();
 			}
 			TcpListener listener=new TcpListener(IPAddress.Loopback,port);
 			listener.Start();
@@ -54,11 +54,17 @@ namespace SqlServerStandIn
 			return c;
 		}
 
-		//T-SQL that the project's SQL uses and SQLite lacks
-		public static string Translate(string sql)
+		//建库脚本：IDENTITY 列、(max) 类型，以及 SQL Server 对 nvarchar(n) 长度的检查（超长时语句失败）
+		static string Schema(string sql)
 		{
 			sql=Regex.Replace(sql,@"\bint\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)","INTEGER PRIMARY KEY AUTOINCREMENT",RegexOptions.IgnoreCase);
 			sql=Regex.Replace(sql,@"\(\s*max\s*\)","",RegexOptions.IgnoreCase);
+			return Regex.Replace(sql,@"\b(\w+)\s+(n?varchar\s*\(\s*(\d+)\s*\))","$1 $2 check(length($1)<=$3)",RegexOptions.IgnoreCase);
+		}
+
+		//T-SQL that the project's SQL uses and SQLite lacks
+		public static string Translate(string sql)
+		{
 			sql=Regex.Replace(sql,@"\bCONVERT\s*\(\s*int\s*,","convert_int(",RegexOptions.IgnoreCase);
 			Match top=Regex.Match(sql,@"^\s*select\s+top\s+(\d+)\s+",RegexOptions.IgnoreCase);
 			if(top.Success)
