@@ -2,7 +2,8 @@
 // machine, so this small TDS 7.4 server takes what WelteLio's System.Data.SqlClient sends
 // (PRELOGIN without encryption, LOGIN7, SQL batches, RPC sp_executesql, transaction manager
 // requests, attention) and runs each statement on SQLite, answering with real result sets.
-// It rewrites only the T-SQL that the project's SQL uses and SQLite lacks. No authentication,
+// It rewrites only the T-SQL that the project's SQL uses and SQLite lacks, and makes nvarchar(n)
+// columns refuse longer text as SQL Server does. No authentication,
 // no TLS, no general T-SQL translation.
 //
 // Usage: SqlServerStandIn <port> <database file> [script.sql ...]
@@ -474,8 +475,8 @@ namespace SqlServerStandIn
 	}
 
 	/// <summary>
-	/// Reads an RPC request's parameters: the types SqlClient sends for string, int, DateTime,
-	/// byte[], double and bool values, and NULL.
+	/// Reads an RPC request's parameters: nvarchar, int, datetime and varbinary (PLP when long),
+	/// and NULL.
 	/// </summary>
 	class Reader
 	{
@@ -504,52 +505,31 @@ namespace SqlServerStandIn
 		public object Value()
 		{
 			byte type=Byte();
-			switch(type)
+			if(type==0x26 || type==0x6F)
 			{
-				case 0x26: case 0x68: case 0x6D: case 0x6F:
+				Byte();
+				int n=Byte();
+				if(n==0)
+					return null;
+				byte[] b=Take(n);
+				if(type==0x6F)
+					return new DateTime(1900,1,1).AddDays(BitConverter.ToInt32(b,0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b,4)*10/3.0));
+				return n==1?b[0]:n==2?BitConverter.ToInt16(b,0):n==4?BitConverter.ToInt32(b,0):(object)BitConverter.ToInt64(b,0);
+			}
+			if(type==0xE7 || type==0xA5)
+			{
+				int max=UShort();
+				if(type==0xE7)
+					p+=5;
+				byte[] b;
+				if(max==0xFFFF)
+					b=Plp();
+				else
 				{
-					Byte();
-					int n=Byte();
-					if(n==0)
-						return null;
-					byte[] b=Take(n);
-					if(type==0x6D)
-						return n==4?BitConverter.ToSingle(b,0):BitConverter.ToDouble(b,0);
-					if(type==0x6F)
-						return n==4?new DateTime(1900,1,1).AddDays(BitConverter.ToUInt16(b,0)).AddMinutes(BitConverter.ToUInt16(b,2))
-							:new DateTime(1900,1,1).AddDays(BitConverter.ToInt32(b,0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b,4)*10/3.0));
-					return n==1?b[0]:n==2?BitConverter.ToInt16(b,0):n==4?BitConverter.ToInt32(b,0):(object)BitConverter.ToInt64(b,0);
+					int n=UShort();
+					b=n==0xFFFF?null:Take(n);
 				}
-				case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
-				{
-					int max=UShort();
-					bool unicode=type==0xE7 || type==0xEF,text=unicode || type==0xA7 || type==0xAF;
-					if(text)
-						p+=5;
-					byte[] b;
-					if(max==0xFFFF)
-						b=Plp();
-					else
-					{
-						int n=UShort();
-						b=n==0xFFFF?null:Take(n);
-					}
-					if(b==null || !text)
-						return b;
-					return unicode?Encoding.Unicode.GetString(b):Encoding.UTF8.GetString(b);
-				}
-				case 0x63: case 0x23: case 0x22:
-				{
-					p+=4;
-					if(type!=0x22)
-						p+=5;
-					int n=BitConverter.ToInt32(d,p);
-					p+=4;
-					if(n<0)
-						return null;
-					byte[] b=Take(n);
-					return type==0x63?Encoding.Unicode.GetString(b):type==0x23?Encoding.UTF8.GetString(b):(object)b;
-				}
+				return b==null || type==0xA5?(object)b:Encoding.Unicode.GetString(b);
 			}
 			throw new InvalidDataException("TDS type 0x"+type.ToString("X2")+" is not handled by this stand-in");
 		}
