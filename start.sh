@@ -69,8 +69,9 @@ http {
 		server_name 127.0.0.1;
 		root $top/src;
 		include $run/rewrites.conf;
+		# Mono names no charset, IIS adds the responseEncoding's: Response.Write messages are UTF-8.
+		charset utf-8;
 		location ~* \.htm\$ {
-			charset utf-8;
 		}
 		location / {
 			include $run/fastcgi_params;
