@@ -28,8 +28,6 @@ namespace DataManager
 
 		public void Close()
 		{
-			if(savedconn!=null)
-				RestoreActiveConnection();
 			conn.Close();
 		}
 

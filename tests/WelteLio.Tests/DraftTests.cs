@@ -67,7 +67,7 @@ namespace WelteLio.Tests
 		{
 			Browser b=site.Login("drafter2");
 			string contno=Jobs.NewDocument(b,"送审检查");
-			Assert.StartsWith("金额项的内容不能为空",Jobs.Submit(b,contno,"",""," 0.1","2026-01-05","某公司"));
+			Assert.StartsWith("金额项的内容不能为空",Jobs.Submit(b,contno,"","","0.1","2026-01-05","某公司"));
 			Assert.StartsWith("金额的类型不正确",Jobs.Submit(b,contno,"","十万","0.1","2026-01-05","某公司"));
 			Assert.StartsWith("税率的类型不正确",Jobs.Submit(b,contno,"","100","百分之十","2026-01-05","某公司"));
 			Assert.StartsWith("签订日期的类型不正确",Jobs.Submit(b,contno,"","100","0.1","明天","某公司"));
@@ -127,7 +127,7 @@ namespace WelteLio.Tests
 			Assert.Contains("不再需要",b.Text);
 			Assert.DoesNotContain(underReview,Jobs.Queue(site,"shenhe1"));
 
-			string archived=FinalTests.Archived(site,"撤销已归档");
+			string archived=Jobs.Archived(site,"撤销已归档");
 			b.Get("/draw/Draw.aspx");
 			Assert.StartsWith("该文件已经归档",b.Click(archived,"撤销"));
 		}

@@ -13,16 +13,6 @@ namespace WelteLio.Tests
 			this.site=site;
 		}
 
-		/// <summary>A document that both leaders approved: it waits in the final state (tag type 2).</summary>
-		public static string Archived(Site site,string title)
-		{
-			string contno=Jobs.Submitted(site,title,"20000");
-			Jobs.Review(site,"shenhe1",contno,"同意");
-			Jobs.Review(site,"lingdao1",contno,"批准");
-			Jobs.Review(site,"lingdao2",contno,"批准");
-			return contno;
-		}
-
 		/// <summary>Types a number into the document's row and presses the row's button.</summary>
 		static void Press(Browser b,string contno,string number,string label)
 		{
@@ -35,7 +25,7 @@ namespace WelteLio.Tests
 		[Fact]
 		public void AValidNumberIsStoredAndSignedThenEditedInTheNumberList()
 		{
-			string contno=Archived(site,"定稿编号");
+			string contno=Jobs.Archived(site,"定稿编号");
 			Browser b=site.Login("dinggao1","定稿员");
 			b.Get("/final/final.aspx");
 			Press(b,contno,"文-001","发送");

@@ -49,6 +49,16 @@ namespace WelteLio.Tests
 			return contno;
 		}
 
+		/// <summary>A document that both leaders approved: it waits in the final state (tag type 2).</summary>
+		public static string Archived(Site site,string title)
+		{
+			string contno=Submitted(site,title,"20000");
+			Review(site,"shenhe1",contno,"同意");
+			Review(site,"lingdao1",contno,"批准");
+			Review(site,"lingdao2",contno,"批准");
+			return contno;
+		}
+
 		/// <summary>Opens the document from the review queue, then Remark.aspx, and presses the button with this label.</summary>
 		public static string Review(Browser b,string contno,string button,string mark="意见")
 		{

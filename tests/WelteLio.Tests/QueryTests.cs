@@ -28,7 +28,7 @@ namespace WelteLio.Tests
 		[Fact]
 		public void TheDocumentQueryFiltersByDepartmentTypeStateAndNumber()
 		{
-			string archived=FinalTests.Archived(site,"查询归档");
+			string archived=Jobs.Archived(site,"查询归档");
 			Browser drafter=site.Login("drafter2");
 			string service=Jobs.NewDocument(drafter,"服务查询","服务合同");
 
