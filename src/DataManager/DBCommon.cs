@@ -22,8 +22,7 @@ namespace DataManager
 
 		public void Open()
 		{
-			if(conn.State!=ConnectionState.Open)
-				conn.Open();
+			conn.Open();
 		}
 
 		public void Close()
