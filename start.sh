@@ -49,7 +49,9 @@ waitport "$fcgiport" "fastcgi-mono-server4"
 	printf '\t\trewrite "(?i)^/%s$" "/%s" break;\n' "${f//./\\.}" "$f"
 done >"$run/rewrites.conf"
 grep -v REQUEST_URI /etc/nginx/fastcgi_params >"$run/fastcgi_params"
+# Started by root, nginx's workers would read the site as nobody: they read it as this user.
 cat >"$run/nginx.conf" <<EOF
+user $(id -un) $(id -gn);
 worker_processes 1;
 daemon off;
 pid $run/nginx.pid;

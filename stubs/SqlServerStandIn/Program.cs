@@ -237,7 +237,9 @@ namespace SqlServerStandIn
 			byte[] id=BitConverter.GetBytes(transactionId);
 			if(request==5)
 			{
-				transaction=db.BeginTransaction(true);
+				// BEGIN IMMEDIATE: concurrent writers wait their turn, as SQL Server's do, instead of
+				// failing to take the write lock after another connection has written.
+				transaction=db.BeginTransaction(false);
 				transactionId=Interlocked.Increment(ref lastTransaction);
 				t.EnvChange(8,Tokens.BVarByte(BitConverter.GetBytes(transactionId)),Tokens.BVarByte(new byte[0]));
 			}
