@@ -39,6 +39,7 @@ namespace WelteLio
 				// before the credentials are checked.
 				if(Session["wzactiveflow"].ToString()=="")
 				{
+					fr.Dispose();
 					Response.Write("没有活动流程！");
 					Response.End();
 					
@@ -55,9 +56,11 @@ namespace WelteLio
 					this.RoleList.DataTextField="text";
 					this.RoleList.DataValueField="value";
 					this.RoleList.DataBind();
+					fr.Dispose();
 				}
 				else
 				{
+					fr.Dispose();
 					Session["wzpsw"]=null;
 					Response.Write("用户名或秘密错误！");
 					Response.End();
@@ -104,6 +107,7 @@ namespace WelteLio
 					}
 					else if(strroletype[0]=='2')///票决人员
 					{
+						fr.Dispose();
 						Session["wzrole"]="hello";///票决人员稿管理角色为空，这里设成两个非空，目前没用，下不为例
 						Session["wzroleweight"]=strroletype.Substring(strroletype.IndexOf("---")+3);
 						// Only weight "a" is accepted, and it sends the voter to the query frames
@@ -130,6 +134,8 @@ namespace WelteLio
 					}
 					else
 					{
+						// Released here, because the redirects below end the request before the Dispose further down.
+						fr.Dispose();
 						if (strstatetype=="")
 						{
 							Response.Write("error");

@@ -8,6 +8,11 @@ namespace WelteLio.Browse
 		protected System.Web.UI.WebControls.Label Label1;
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(Session["wzcontno"]==null)
+			{
+				Response.Write("session已过期,请重新<a href='../logon.aspx' target='_top'>登陆</a>！");
+				Response.End();
+			}
 			if(!IsPostBack)
 			{
 				RecRule rec=new RecRule();

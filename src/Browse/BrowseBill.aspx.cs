@@ -26,19 +26,25 @@ namespace WelteLio.Browse
 			// follows the current session values.
 			RecRule rec=new RecRule();
 			FlowRule flow=new FlowRule();
-			// Voting is shown only when the check on document, role and user passes and the tag
-			// type for the current state and active flow is "1".
-			if(rec.ViewresIsUse(Session["wzcontno"].ToString(),Session["wzrole"].ToString(),Session["wzusername"].ToString())&&flow.GetTagType(Session["wzcurstate"].ToString(),Session["wzactiveflow"].ToString())=="1"){Voting.Visible=true;}
-			if(rec.HaveAppFile(Session["wzcontno"].ToString())){HyperLink3.Visible=true;}
-
-			if(!IsPostBack)
+			try
 			{
-				BillDataBind();
-				ContBaseDataBind();
-				Label1.Text=rec.GetLastRemarkLabelText(Session["wzcontno"].ToString());
+				// Voting is shown only when the check on document, role and user passes and the tag
+				// type for the current state and active flow is "1".
+				if(rec.ViewresIsUse(Session["wzcontno"].ToString(),Session["wzrole"].ToString(),Session["wzusername"].ToString())&&flow.GetTagType(Session["wzcurstate"].ToString(),Session["wzactiveflow"].ToString())=="1"){Voting.Visible=true;}
+				if(rec.HaveAppFile(Session["wzcontno"].ToString())){HyperLink3.Visible=true;}
+
+				if(!IsPostBack)
+				{
+					BillDataBind();
+					ContBaseDataBind();
+					Label1.Text=rec.GetLastRemarkLabelText(Session["wzcontno"].ToString());
+				}
 			}
-			flow.Dispose();
-			rec.Dispose();
+			finally
+			{
+				flow.Dispose();
+				rec.Dispose();
+			}
 		}
 
 		#region Web 窗体设计器生成的代码
@@ -80,6 +86,7 @@ namespace WelteLio.Browse
 			DataManager.DBCommon dc=new DataManager.DBCommon(new MyDB().GetConnectionString());
 			dc.Open();
 			dc.FillEntity(sql,null,null,et,"wzdt");
+			dc.Close();
 			ContGrid.DataSource=et;
 			ContGrid.DataBind();
 		}

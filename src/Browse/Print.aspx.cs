@@ -52,7 +52,7 @@ namespace WelteLio.Browse
 		{ 
 			Response.AppendHeader("Content-Disposition","attachment;filename=mm.xls");
 			Response.Charset="UTF-8"; 
-			Response.ContentEncoding=System.Text.Encoding.Default; 
+			Response.ContentEncoding=System.Text.Encoding.UTF8; 
 			Response.ContentType = "application/ms-excel"; 
 			ctl.Page.EnableViewState = false; 
 			System.IO.StringWriter tw = new System.IO.StringWriter(); 

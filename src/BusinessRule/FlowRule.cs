@@ -50,9 +50,9 @@ namespace WelteLio.BusinessRule
 		{
 			bool flag=false;
 			department=null;
-			string strsql="select username,department from tusername where username='"+SqlStr(username)+"' and password='"+SqlStr(psw)+"'";
+			string strsql="select username,department,password from tusername where username='"+SqlStr(username)+"'";
 			System.Data.SqlClient.SqlDataReader sqlResult=db.GetSqlDataReader(strsql,null,null);
-			if(sqlResult.Read())
+			if(sqlResult.Read() && new PubRule().PasswordMatches(psw??"",sqlResult["password"].ToString()))
 			{
 				department=sqlResult["department"];
 				flag=true;
@@ -282,7 +282,7 @@ namespace WelteLio.BusinessRule
 					//在sqlResult并发中，用DepIsInCollection中GetSqlDataReader，连接的i/o必然会有很多错误
 					db.ChangeActiveConnection(new MyDB().GetConnectionString());
 					while(sqlResult.Read())
-						if(DepIsInCollection(flowname,state,role,sqlResult["member"].ToString(),contdepartment))
+						if(DepIsInCollection(flowname,state,role,sqlResult["member"].ToString(),contdepartment) && ContTypeIsInCollection(flowname,state,role,sqlResult["member"].ToString(),conttype))
 						{
 							tempal.Add(sqlResult["member"].ToString());
 							tag.Add(sqlResult["endtag"].ToString().Trim());
@@ -550,7 +550,7 @@ namespace WelteLio.BusinessRule
 					catch
 					{
 						sqlResult.Close();
-						db.Close();
+						recrule.Dispose();
 						errorcode="1";
 						return result;
 					}
@@ -602,12 +602,18 @@ namespace WelteLio.BusinessRule
 				temp=conditionstr.Substring(0,index);
 				conditionstr=conditionstr.Remove(0,index+1);
 				conditionstr=conditionstr.Trim();
-				if(!(temp.EndsWith("'") || temp.StartsWith("'")))
+				if(!(temp.EndsWith("'") || temp.StartsWith("'") || IsLiteralWord(temp)))
 				arrlist.Add(temp);
 			}
-			if(!(conditionstr.EndsWith("'") || conditionstr.StartsWith("'")))
+			if(!(conditionstr.EndsWith("'") || conditionstr.StartsWith("'") || IsLiteralWord(conditionstr)))
 			arrlist.Add(conditionstr);
 			return arrlist;
+		}
+
+		//条件里的数字与 null、not 不是字段名
+		private bool IsLiteralWord(string word)
+		{
+			return System.Text.RegularExpressions.Regex.IsMatch(word,"^(null|not|-?[0-9.]+)$");
 		}
 
 		//返回当前流程的名称

@@ -62,10 +62,16 @@ namespace WelteLio.BusinessRule
 			sr.Read();
 			// Passing a null buffer to GetBytes returns the total length of the field, which sizes
 			// the array before the second call copies the bytes. If no row matched, Read returned
-			// false and this call throws.
-			b=new byte[sr.GetBytes(1,0,null,0,int.MaxValue)];
-			sr.GetBytes(1,0,b,0,b.Length);
-			sr.Close();
+			// false and this call throws, after the reader is closed.
+			try
+			{
+				b=new byte[sr.GetBytes(1,0,null,0,int.MaxValue)];
+				sr.GetBytes(1,0,b,0,b.Length);
+			}
+			finally
+			{
+				sr.Close();
+			}
 		}
 
 		/// <summary>
@@ -80,10 +86,16 @@ namespace WelteLio.BusinessRule
 			sr.Read();
 			// Same two-step read as the attachment: the first call gets the length, the second
 			// fills the buffer. A missing row or a NULL field throws here instead of returning an
-			// empty array.
-			b=new byte[sr.GetBytes(1,0,null,0,int.MaxValue)];
-			sr.GetBytes(1,0,b,0,b.Length);
-			sr.Close();
+			// empty array, after the reader is closed.
+			try
+			{
+				b=new byte[sr.GetBytes(1,0,null,0,int.MaxValue)];
+				sr.GetBytes(1,0,b,0,b.Length);
+			}
+			finally
+			{
+				sr.Close();
+			}
 		}
 		
 		/// <summary>
@@ -96,13 +108,12 @@ namespace WelteLio.BusinessRule
 
 			StringBuilder remarkstr=new StringBuilder(); 
 			string sblogintime="";
-			string sql="select * from viewrmk where contno=@contno";
+			string sql="select * from viewrmk where contno=@contno order by turnno";
 			SqlDataReader sr=db.GetSqlDataReader(sql,new string[]{"@contno"},new object[]{contno??""});
 			while(sr.Read())
 			{
 				// Draft entries show their own login time, while review entries show the previous
-				// entry's submit time as their receive time. This means row order decides which
-				// receive time each review entry gets.
+				// entry's submit time as their receive time, so the rows are read round by round.
 				if(sr["viewstate"].ToString()=="起草")
 				{
 					remarkstr.Append("【"+ HttpUtility.HtmlEncode(sr["viewstate"].ToString()) + "附言———");
@@ -446,9 +457,9 @@ namespace WelteLio.BusinessRule
 		/// <param name="executor"></param>
 		public void UpdateWorkRec(string sign,string contno,string conductor,string executor)
 		{
-			// Every row of this conductor on the document is overwritten, whatever its round or
-			// state.
-			string sql="update tworkrec set viewres=@viewres, logintime=@logintime,submittime=@submittime,operator=@operator where contno=@contno and conductor=@conductor";
+			// Only this conductor's still-unsigned rows of the document are signed; earlier rounds
+			// keep their own results and times.
+			string sql="update tworkrec set viewres=@viewres, logintime=@logintime,submittime=@submittime,operator=@operator where contno=@contno and conductor=@conductor and (viewres='' or viewres is null)";
 			string[] s=new string[]{"@viewres","@logintime","@submittime","@operator","@contno","@conductor"};
 			object[] v=new object[]{sign??"",System.DateTime.Now.ToString(),System.DateTime.Now.ToString(),executor??"",contno??"",conductor??""};
 			db.ExeSql(sql,s,v);
@@ -966,15 +977,15 @@ namespace WelteLio.BusinessRule
 		/// <returns></returns>
 		public string GetContNo(string conttype)
 		{
-			string sql="SELECT id,contno FROM TContBase WHERE ID =(SELECT MAX(ID) FROM TContBase)";
+			// Called inside the caller's transaction: the locks hold until it ends, so a second draft
+			// made at the same moment waits and reads the new highest ID.
+			string sql="SELECT id,contno FROM TContBase WITH (UPDLOCK, HOLDLOCK) WHERE ID =(SELECT MAX(ID) FROM TContBase WITH (UPDLOCK, HOLDLOCK))";
 			string sid="";
 			string svcont="";
 			SqlDataReader sr=db.GetSqlDataReader(sql,null,null);
 			if(sr.Read())
 			{
-				// The new number is the current highest ID plus one, read without locking. Two
-				// drafts made at the same time can get the same number. An empty table starts at
-				// 1.
+				// The new number is the current highest ID plus one. An empty table starts at 1.
 				sid=(sr.GetInt32(0)+1).ToString();
 			}
 			else

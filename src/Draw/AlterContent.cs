@@ -63,9 +63,9 @@ namespace WelteLio.Draw
 			// the stored file with zero bytes.
 			if (MainFile.PostedFile.ContentLength>0)
 			{
-				// The extension comparison is case-sensitive, so ".DOC" is rejected. The limit of
+				// The extension comparison ignores case, so ".DOC" is taken too. The limit of
 				// 2097152 bytes equals 2 MB.
-				if(System.IO.Path.GetExtension(MainFile.PostedFile.FileName)!=".doc")
+				if(System.IO.Path.GetExtension(MainFile.PostedFile.FileName).ToLower()!=".doc")
 				{
 					Response.Write("正本必须是word文档");
 					Response.End();
@@ -79,7 +79,7 @@ namespace WelteLio.Draw
 
 			if (AppFile1.PostedFile.ContentLength>0)
 			{
-				if(System.IO.Path.GetExtension(AppFile1.PostedFile.FileName)!=".doc")
+				if(System.IO.Path.GetExtension(AppFile1.PostedFile.FileName).ToLower()!=".doc")
 				{
 					Response.Write("附件必须是word文档");
 					Response.End();

@@ -68,8 +68,8 @@ namespace WelteLio.Draw
 
 
 			RecRule Rec_Rule=new RecRule();
-			// The four writes share one transaction; any failure rolls back all of them and is
-			// swallowed, so the caller still redirects to the draft list with no error shown.
+			// The four writes share one transaction; any failure rolls back all of them and ends
+			// the request with an error, so the caller does not redirect to the draft list.
 			try
 			{
 				//开始处理事务
@@ -94,6 +94,8 @@ namespace WelteLio.Draw
 			{
 				//撤消事务
 				Rec_Rule.RollbackTrans();
+				Response.Write("更新失败");
+				Response.End();
 			}
 			finally
 			{

@@ -27,14 +27,15 @@ namespace WelteLio.Draw {
 				// Tag type "0" marks a drafting state; users whose current state is not a drafting
 				// state are turned away.
 				if (Flow_Rule.GetTagType(Session["wzcurstate"].ToString(), Session["wzactiveflow"].ToString()) != "0") {
+					Flow_Rule.Dispose();
 					Response.Write("你无权查看该页！");
 					Response.End();
 				}
 
-				Flow_Rule.Dispose();
 				//检取当前人的起草件
 				DrawDataBind();
 			}
+			Flow_Rule.Dispose();
 		}
 
 		#region Web 窗体设计器生成的代码
@@ -90,58 +91,67 @@ namespace WelteLio.Draw {
 			object contname, conttype, contdepartment, contdrafter;
 			FlowRule Flow_Rule = new FlowRule();
 			RecRule Rec_Rule_tempRole = new RecRule();
-			if (e.CommandName == "modify") {
-				if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "0") {
-					Session["wzcontno"] = e.Item.Cells[0].Text;
-					Response.Redirect("AlterContent.aspx", true);
-				} else {
-					Response.Write("非起草状态不能修改！");
-					Response.End();
-				}
-			}
-			if (e.CommandName == "submit") {
-
-				// A row's own state, not the user's, decides whether it may be submitted.
-				if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) != "0") {
-					Response.Write("非起草状态不能提交评审！");
-					Response.End();
-				} else {
-					Session["wzcontno"] = e.Item.Cells[0].Text;
-					// Submitbill reads these session keys; if the lookup fails they keep values
-					// from a previously chosen document.
-					if (Rec_Rule_tempRole.GetContbaseSessions(Session["wzcontno"].ToString(), out contname, out conttype, out contdepartment, out contdrafter)) {
-						Session["wzcontname"] = contname;
-						Session["wzconttype"] = conttype;
-						Session["wzcontdepartment"] = contdepartment;
-						Session["wzcontdrafter"] = contdrafter;
+			try {
+				if (e.CommandName == "modify") {
+					if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "0") {
+						Session["wzcontno"] = e.Item.Cells[0].Text;
+						Response.Redirect("AlterContent.aspx", true);
+					} else {
+						Response.Write("非起草状态不能修改！");
+						Response.End();
 					}
-					Response.Redirect("submitbill.aspx", true);
 				}
-			}
-			// Tag "0": still a draft, so it is withdrawn directly; tag "2": archived, refused; any
-			// other state needs a note, taken on canceldraw.aspx.
-			if (e.CommandName == "cancel") {
-				Session["wzcontno"] = e.Item.Cells[0].Text;
-				if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "0") {
-					Rec_Rule_tempRole.WithDraw(Session["wzcontno"].ToString());
-					Response.Redirect("draw.aspx");
-				} else if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "2") {
-					Response.Write("该文件已经归档，不能对它进行此项操作");
-					Response.End();
-				} else {
-					if (Rec_Rule_tempRole.GetContbaseSessions(Session["wzcontno"].ToString(), out contname, out conttype, out contdepartment, out contdrafter)) {
-						Session["wzcontname"] = contname;
-						Session["wzconttype"] = conttype;
-						Session["wzcontdepartment"] = contdepartment;
-						Session["wzcontdrafter"] = contdrafter;
-					}
+				if (e.CommandName == "submit") {
 
-					Response.Redirect("canceldraw.aspx");
+					// A row's own state, not the user's, decides whether it may be submitted.
+					if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) != "0") {
+						Response.Write("非起草状态不能提交评审！");
+						Response.End();
+					} else {
+						Session["wzcontno"] = e.Item.Cells[0].Text;
+						// Submitbill reads these session keys; if the lookup fails the request ends
+						// here, so they never keep values from a previously chosen document.
+						if (Rec_Rule_tempRole.GetContbaseSessions(Session["wzcontno"].ToString(), out contname, out conttype, out contdepartment, out contdrafter)) {
+							Session["wzcontname"] = contname;
+							Session["wzconttype"] = conttype;
+							Session["wzcontdepartment"] = contdepartment;
+							Session["wzcontdrafter"] = contdrafter;
+						} else {
+							Response.Write("没有找到该记录,该记录可能已经被删除");
+							Response.End();
+						}
+						Response.Redirect("submitbill.aspx", true);
+					}
 				}
+				// Tag "0": still a draft, so it is withdrawn directly; tag "2": archived, refused; any
+				// other state needs a note, taken on canceldraw.aspx.
+				if (e.CommandName == "cancel") {
+					Session["wzcontno"] = e.Item.Cells[0].Text;
+					if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "0") {
+						Rec_Rule_tempRole.WithDraw(Session["wzcontno"].ToString());
+						Response.Redirect("draw.aspx");
+					} else if (Flow_Rule.GetTagType(e.Item.Cells[1].Text, Session["wzactiveflow"].ToString()) == "2") {
+						Response.Write("该文件已经归档，不能对它进行此项操作");
+						Response.End();
+					} else {
+						if (Rec_Rule_tempRole.GetContbaseSessions(Session["wzcontno"].ToString(), out contname, out conttype, out contdepartment, out contdrafter)) {
+							Session["wzcontname"] = contname;
+							Session["wzconttype"] = conttype;
+							Session["wzcontdepartment"] = contdepartment;
+							Session["wzcontdrafter"] = contdrafter;
+						} else {
+							Response.Write("没有找到该记录,该记录可能已经被删除");
+							Response.End();
+						}
+
+						Response.Redirect("canceldraw.aspx");
+					}
+				}
+			} finally {
+				// Also when a command redirects or ends the response.
+				Flow_Rule.Dispose();
+				Rec_Rule_tempRole.Dispose();
 			}
-			// Reached only for commands that do not redirect or end the response.
-			Flow_Rule.Dispose();
-			Rec_Rule_tempRole.Dispose();
 		}
 
 		private void DataGrid1_PageIndexChanged(object source, System.Web.UI.WebControls.DataGridPageChangedEventArgs e) {

@@ -85,12 +85,12 @@ namespace WelteLio.Draw
 			string Contno="";
 			RecRule Rec_Rule=new RecRule();
 
-			// The number is taken outside the transaction, so a rollback does not give it back.
-			Contno=Rec_Rule.GetContNo(conttype);
-
 			Rec_Rule.BeginTrans();
 			try
 			{
+				// The number is taken inside the transaction, so two drafts never share one.
+				Contno=Rec_Rule.GetContNo(conttype);
+
 
 				// Fills nextstate, which SaveToContBase needs next; the order of these calls
 				// matters.
@@ -109,7 +109,8 @@ namespace WelteLio.Draw
 			catch
 			{
 				Rec_Rule.RollbackTrans();
-
+				Response.Write("更新失败");
+				Response.End();
 			}
 			finally
 			{
@@ -129,12 +130,12 @@ namespace WelteLio.Draw
 				Response.Write("各项都不能为空");
 				Response.End();
 			}
-			// Both files are optional here; each is checked only when sent. The extension check is
-			// case-sensitive, so ".DOC" is refused. The size limit is 2*1024*1024 = 2,097,152
+			// Both files are optional here; each is checked only when sent. The extension check
+			// ignores case, so ".DOC" is taken too. The size limit is 2*1024*1024 = 2,097,152
 			// bytes.
 			if(MainFile.PostedFile.ContentLength>0)
 			{
-				if(Path.GetExtension(MainFile.PostedFile.FileName)!=".doc")
+				if(Path.GetExtension(MainFile.PostedFile.FileName).ToLower()!=".doc")
 				{
 					Response.Write("正本必须是word文档");
 					Response.End();
@@ -147,7 +148,7 @@ namespace WelteLio.Draw
 			}
 			if(AppFile1.PostedFile.ContentLength>0)
 			{
-				if(Path.GetExtension(AppFile1.PostedFile.FileName)!=".doc")
+				if(Path.GetExtension(AppFile1.PostedFile.FileName).ToLower()!=".doc")
 				{
 					Response.Write("附件必须是word文档");
 					Response.End();

@@ -15,6 +15,11 @@ namespace WelteLio.Draw
 	
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(Session["wzrole"]==null)
+			{
+				Response.Write("session已过期,请重新<a href='../logon.aspx' target='_top'>登陆</a>！");
+				Response.End();
+			}
 			///显示页面
 			Response.Write("<HTML>");
 				Response.Write("<head><TITLE>E会流程管理软件</TITLE></head>");
@@ -22,7 +27,7 @@ namespace WelteLio.Draw
 				Response.Write("function doTimer()");
 				Response.Write("{");
 				// Repaints the role in the browser status bar every 100 ms so other scripts cannot
-				// overwrite it for long. Throws if the session has no wzrole.
+				// overwrite it for long.
 				Response.Write("window.top.status='当前角色："+Session["wzrole"].ToString()+"';");
 				Response.Write("setTimeout('doTimer();', 100);");
 				Response.Write("}");

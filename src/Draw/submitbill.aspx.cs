@@ -183,6 +183,8 @@ namespace WelteLio.Draw
 						// Appends a marker to wzpage for the next-state page; the redirect ends
 						// this request, so nothing after runs.
 						Session["wzpage"]=Session["wzpage"].ToString()+"SelectNextState;";
+						Flow_Rule.Dispose();
+						Rec_Rule.Dispose();
 						Response.Redirect("../vote/SelectNextState.aspx",true);
 					}
 				}
@@ -198,12 +200,16 @@ namespace WelteLio.Draw
 						Session["wzresult"]="0";
 						Session["wzremark"]=MarkBox.Text;
 						Session["wzpage"]=Session["wzpage"].ToString()+"SelectNextState;";
+						Flow_Rule.Dispose();
+						Rec_Rule.Dispose();
 						Response.Redirect("../vote/SelectNextState.aspx",true);
 					}
 				}
 				// Stops the request if no route was found, so nothing further is written.
 				if(nextstate=="")
 				{
+					Flow_Rule.Dispose();
+					Rec_Rule.Dispose();
 					Response.Write("没找到下一状态");
 					Response.End();
 				}
@@ -211,6 +217,7 @@ namespace WelteLio.Draw
 				Flow_Rule.FindMemberList(nextstate,step,Session["wzactiveflow"].ToString(),Session["wzcontdepartment"].ToString(),Session["wzconttype"].ToString().Trim(),Session["wzcontdrafter"].ToString(),ref unameto,ref rnameto);
 				if(unameto.Count==0)
 				{
+					Flow_Rule.Dispose();
 					Rec_Rule.Dispose();
 					Response.Write("下一状态没有成员");
 					Response.End();
@@ -238,6 +245,8 @@ namespace WelteLio.Draw
 				catch
 				{
 					Rec_Rule.RollbackTrans();
+					Flow_Rule.Dispose();
+					Rec_Rule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}
@@ -261,6 +270,8 @@ namespace WelteLio.Draw
 				catch
 				{
 					Rec_Rule.RollbackTrans();
+					Flow_Rule.Dispose();
+					Rec_Rule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}			
@@ -280,6 +291,8 @@ namespace WelteLio.Draw
 				catch
 				{
 					Rec_Rule.RollbackTrans();
+					Flow_Rule.Dispose();
+					Rec_Rule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}
@@ -336,6 +349,7 @@ namespace WelteLio.Draw
 			for(int j=4;j<=fiedar.Count-1;j++)
 				if(((TextBox)DataGrid1.Items[j].Cells[1].Controls[1]).Text=="")
 				{
+					dbc.Close();
 					Response.Write(fiedar[j].ToString()+"项的内容不能为空");
 					Response.End();
 				}
@@ -354,6 +368,7 @@ namespace WelteLio.Draw
 						}
 						catch
 						{
+							dbc.Close();
 							Response.Write(fiedar[i].ToString().Trim()+"的类型不正确");
 							Response.End();
 						}
@@ -366,6 +381,7 @@ namespace WelteLio.Draw
 						}
 						catch
 						{
+							dbc.Close();
 							Response.Write(fiedar[i].ToString().Trim()+"的类型不正确");
 							Response.End();
 						}
@@ -379,6 +395,7 @@ namespace WelteLio.Draw
 						}
 						catch
 						{
+							dbc.Close();
 							Response.Write(fiedar[i].ToString().Trim()+"的类型不正确");
 							Response.End();
 						}

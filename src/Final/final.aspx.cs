@@ -96,8 +96,8 @@ namespace WelteLio.Final
 				// checks.
 				tempmark=((TextBox)e.Item.Cells[6].Controls[1]).Text;
 				rule.BeginTrans();
-				// A failure rolls back silently and the page reloads as if nothing happened, so
-				// the row stays in the list.
+				// A failure rolls back and ends the request with an error, so the row stays in the
+				// list.
 				try
 				{
 					rule.SetContNo(Session["wzcontno"].ToString(),tempmark);
@@ -108,6 +108,8 @@ namespace WelteLio.Final
 				catch
 				{
 					rule.RollbackTrans();
+					Response.Write("更新失败");
+					Response.End();
 				}
 				finally
 				{

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using DataManager;
+using WelteLio.BusinessRule;
 
 namespace WelteLio.Manage
 {
@@ -46,23 +47,32 @@ namespace WelteLio.Manage
 
 		private void Button1_Click(object sender, System.EventArgs e)
 		{
+			if(Session["wzusername"] == null)
+			{
+				Response.Write("session已过期,请重新<a href='../logon.aspx' target='_top'>登陆</a>！");
+				Response.End();
+			}
 			string sql;
+			PubRule pr=new PubRule();
 			DBCommon myDBC=new DBCommon(new MyDB().GetConnectionString());
 			myDBC.Open();
-			sql ="select * from tusername where username='"+Session["wzusername"].ToString().Replace("'","''")+"' and password='"+TextBox1.Text.Replace("'","''")+"'";
-			System.Data.SqlClient.SqlDataReader dr=myDBC.GetSqlDataReader(sql,null,null);	 
-			if(dr.Read())
+			sql ="select password from tusername where username=@username";
+			System.Data.SqlClient.SqlDataReader dr=myDBC.GetSqlDataReader(sql,new string[]{"@username"},new object[]{Session["wzusername"].ToString()});	 
+			string stored=dr.Read()?dr["password"].ToString():null;
+			if(stored!=null && pr.PasswordMatches(TextBox1.Text,stored))
 			 {
 				 dr.Close();
 				 if (TextBox2.Text == TextBox3.Text)		
 				 {
-					 sql ="update tusername set password='"+TextBox2.Text.Replace("'","''")+"' where username='"+Session["wzusername"].ToString().Replace("'","''")+"' and password='"+TextBox1.Text.Replace("'","''")+"'";
-					 myDBC.ExeSql(sql,null,null);
+					 sql ="update tusername set password=@password where username=@username and password=@oldpassword";
+					 myDBC.ExeSql(sql,new string[]{"@password","@username","@oldpassword"},new object[]{pr.HashPassword(TextBox2.Text),Session["wzusername"].ToString(),stored});
+					 myDBC.Close();
 					 Response.Write("修改密码成功！");
 					 Response.End();
 				 }
 				else
 				 {
+					 myDBC.Close();
 					 Response.Write("新密码和确认新密码不一致");
 					 Response.End();
 				 }
@@ -70,6 +80,7 @@ namespace WelteLio.Manage
 			 else
 			 {
 				 dr.Close();
+				 myDBC.Close();
 				 Response.Write("旧密码错误！");
 				 Response.End();
 			}

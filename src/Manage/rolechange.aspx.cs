@@ -32,14 +32,18 @@ namespace WelteLio.Manage
 				Response.Write("没有活动流程！");
 				Response.End();
 			}
-			DataTable rolelist;
-			FlowRule rule=new FlowRule();
-			rolelist=rule.GetRoleList(Session["wzusername"].ToString(),Session["wzactiveflow"].ToString());
+			if(!IsPostBack)
+			{
+				DataTable rolelist;
+				FlowRule rule=new FlowRule();
+				rolelist=rule.GetRoleList(Session["wzusername"].ToString(),Session["wzactiveflow"].ToString());
+				rule.Dispose();
 
-			RoleList.DataSource=rolelist;
-			RoleList.DataTextField="text";
-			RoleList.DataValueField="value";
-			RoleList.DataBind();
+				RoleList.DataSource=rolelist;
+				RoleList.DataTextField="text";
+				RoleList.DataValueField="value";
+				RoleList.DataBind();
+			}
 		}
 
 		#region Web 窗体设计器生成的代码
@@ -106,7 +110,14 @@ namespace WelteLio.Manage
 						openwindow += "window.top.opener=null;"; 
 						openwindow += "window.top.close();"; 
 						openwindow += "</script>";
+						rule.Dispose();
 						Response.Write(openwindow);
+						Response.End();
+					}
+					else
+					{
+						rule.Dispose();
+						Response.Write("error");
 						Response.End();
 					}
 					//管理者，使主框架为查询状态
@@ -118,6 +129,7 @@ namespace WelteLio.Manage
 				switch(strTagType)
 				{
 					case "":
+						rule.Dispose();
 						Response.Write("error");
 						Response.End();
 						break;

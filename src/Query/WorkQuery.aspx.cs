@@ -80,24 +80,31 @@ namespace WelteLio.Query
 			DBCommon mydb=new DBCommon(new MyDB().GetConnectionString());
 			mydb.Open();
 			SqlDataReader myReader=mydb.GetSqlDataReader(sqlstr,null,null);
-			while(myReader.Read())
+			try
 			{
-				if(al.IndexOf(myReader["contno"].ToString())<0)
+				while(myReader.Read())
 				{
-					al.Add(myReader["contno"].ToString());
-					workrow=dt.NewRow();
-					workrow["contno"]=myReader["contno"].ToString();
-					workrow["contname"]=myReader["contname"].ToString();
-					workrow["conttype"]=myReader["conttype"].ToString();
-					workrow["ssbm"]=myReader["ssbm"].ToString();
-					workrow["conductor"]=myReader["conductor"].ToString();
-					workrow["curstate"]=myReader["curstate"].ToString();
-					workrow["subtime"]=myReader["submittime"].ToString();
-					workrow["drawer"]=myReader["drawername"].ToString();
-					dt.Rows.Add(workrow);
+					if(al.IndexOf(myReader["contno"].ToString())<0)
+					{
+						al.Add(myReader["contno"].ToString());
+						workrow=dt.NewRow();
+						workrow["contno"]=myReader["contno"].ToString();
+						workrow["contname"]=myReader["contname"].ToString();
+						workrow["conttype"]=myReader["conttype"].ToString();
+						workrow["ssbm"]=myReader["ssbm"].ToString();
+						workrow["conductor"]=myReader["conductor"].ToString();
+						workrow["curstate"]=myReader["curstate"].ToString();
+						workrow["subtime"]=myReader["submittime"].ToString();
+						workrow["drawer"]=myReader["drawername"].ToString();
+						dt.Rows.Add(workrow);
+					}
 				}
 			}
-			mydb.Close();
+			finally
+			{
+				myReader.Close();
+				mydb.Close();
+			}
 			return dt;
 		}
 		private static string QuoteSql(string value)
@@ -181,7 +188,8 @@ namespace WelteLio.Query
 				Response.End();
 			}
 			this.DataGrid1.CurrentPageIndex=e.NewPageIndex;
-			QDataBind(GetSQL());
+			// The left frame's filter is not posted with a page change: the query of the first load serves.
+			QDataBind(Session["wzgsql"].ToString());
 		}
 	}
 }

@@ -15,6 +15,11 @@ namespace WelteLio.Query
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// 在此处放置用于呈现页的用户代码
+			if(Session["wzrole"]==null)
+			{
+				Response.Write("session已过期,请重新<a href='../logon.aspx' target='_top'>登陆</a>！");
+				Response.End();
+			}
 			Response.Write( "<HTML>");
 			Response.Write("<head><TITLE>E会流程管理软件</TITLE></head>");
 			Response.Write("<script language='javascript'>");

@@ -70,6 +70,7 @@ namespace WelteLio.Query
 			DataManager.DBCommon dbc=new DataManager.DBCommon(new MyDB().GetConnectionString());
 			dbc.Open();    
 			dbc.FillEntity(sqlstr, null,null,ed,"wzdt");
+			dbc.Close();
 			DataGrid1.DataSource=ed;
 			DataGrid1.DataBind();
 		}
@@ -190,6 +191,7 @@ namespace WelteLio.Query
 				RecRule rr=new RecRule();
 				if( rr.GetContbaseSessions(Session["wzcontno"].ToString(),out contname,out conttype,out department,out drafter))
 				{
+					rr.Dispose();
 					Session["wzcontname"]=contname;
 					Session["wzconttype"]=conttype;
 					Session["wzcontdepartment"]=department;
@@ -197,6 +199,7 @@ namespace WelteLio.Query
 				}
 				else
 				{
+					rr.Dispose();
 					Response.Write("没有找到该记录,该记录可能已经被删除");
 					Response.End();
 				}

@@ -9,6 +9,11 @@ namespace WelteLio.Vote
 	{
 		private void Page_Load(object sender, System.EventArgs e)
 		{
+			if(Session["wzrole"]==null)
+			{
+				Response.Write("session已过期,请重新<a href='../logon.aspx' target='_top'>登陆</a>！");
+				Response.End();
+			}
 			Response.Write("<HTML>");
 			Response.Write("<head><TITLE>E会流程管理软件</TITLE></head>");
 			Response.Write("<script language='javascript'>");

@@ -81,17 +81,20 @@ namespace WelteLio.Vote
 			if(!spArr.Contains(Session["wzcontno"].ToString()))
 				if(rule.ViewresIsUse(Session["wzcontno"].ToString(),Session["wzrole"].ToString(),Session["wzusername"].ToString()))
 				{
+					rule.Dispose();
 					localalist=HandleClick("1");
 					spArr.Add(Session["wzcontno"]);
 					Session["wzsubmit"]=spArr;				
 				}
 				else
 				{
+					rule.Dispose();
 					Response.Write("已经有人评审过该文件");
 					Response.End();
 				}
 			else
 			{
+				rule.Dispose();
 				Response.Write("你已经评审过该文件");
 				Response.End();
 			}
@@ -117,17 +120,20 @@ namespace WelteLio.Vote
 			if(!spArr.Contains(Session["wzcontno"].ToString()))
 				if(rule.ViewresIsUse(Session["wzcontno"].ToString(),Session["wzrole"].ToString(),Session["wzusername"].ToString()))
 				{
+					rule.Dispose();
 					localalist=HandleClick("0");
 					spArr.Add(Session["wzcontno"]);
 					Session["wzsubmit"]=spArr;				
 				}
 				else
 				{
+					rule.Dispose();
 					Response.Write("已经有人评审过该文件");
 					Response.End();
 				}
 			else
 			{
+				rule.Dispose();
 				Response.Write("你已经评审过该文件");
 				Response.End();
 			}
@@ -195,6 +201,8 @@ namespace WelteLio.Vote
 						Session["wzresult"]="1";
 						Session["wzremark"]=MarkBox.Text;						
 						Session["wzpage"]=Session["wzpage"].ToString()+"SelectNextState;";
+						rule.Dispose();
+						recrule.Dispose();
 						Response.Redirect("SelectNextState.aspx");
 					}
 				
@@ -212,11 +220,15 @@ namespace WelteLio.Vote
 						Session["wzresult"]="0";
 						Session["wzremark"]=MarkBox.Text;						
 						Session["wzpage"]=Session["wzpage"].ToString()+"SelectNextState;";
+						rule.Dispose();
+						recrule.Dispose();
 						Response.Redirect("SelectNextState.aspx");
 					}
 				}
 				if(nextstate=="")
 				{
+					rule.Dispose();
+					recrule.Dispose();
 					Response.Write("没找到下一状态");
 					Response.End();
 				}
@@ -224,6 +236,7 @@ namespace WelteLio.Vote
 				rule.FindMemberList(nextstate,nextrole,Session["wzactiveflow"].ToString(),Session["wzcontdepartment"].ToString(),Session["wzconttype"].ToString().Trim(),Session["wzcontdrafter"].ToString(),ref alist,ref rolelist);
 				if(alist.Count==0&&rule.GetTagType(nextstate,Session["wzactiveflow"].ToString())!="2")
 				{
+					rule.Dispose();
 					recrule.Dispose();
 					Response.Write("下一状态没有成员");
 					Response.End();
@@ -241,6 +254,8 @@ namespace WelteLio.Vote
 				catch
 				{
 					recrule.RollbackTrans();
+					rule.Dispose();
+					recrule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}
@@ -258,6 +273,8 @@ namespace WelteLio.Vote
 				catch
 				{
 					recrule.RollbackTrans();
+					rule.Dispose();
+					recrule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}
@@ -274,6 +291,8 @@ namespace WelteLio.Vote
 				catch
 				{
 					recrule.RollbackTrans();
+					rule.Dispose();
+					recrule.Dispose();
 					Response.Write("更新失败");
 					Response.End();
 				}

@@ -67,8 +67,14 @@ namespace WelteLio.Vote
 			string sqlstr="select state from workflow where flowname='"+Session["wzactiveflow"].ToString()+"'"; 
 			DBCommon mydb=new DBCommon(new MyDB().GetConnectionString());
 			mydb.Open();
-			mydb.FillEntity(sqlstr,null,null,dat,"wzdt");
-			mydb.Close();
+			try
+			{
+				mydb.FillEntity(sqlstr,null,null,dat,"wzdt");
+			}
+			finally
+			{
+				mydb.Close();
+			}
 			DropDownList1.DataSource=dat.Tables["wzdt"];
 			DropDownList1.DataTextField="state";
 			DropDownList1.DataBind();
@@ -119,6 +125,7 @@ namespace WelteLio.Vote
 			rule.FindMemberList(nextstate,nextrole,Session["wzactiveflow"].ToString(),Session["wzcontdepartment"].ToString(),Session["wzconttype"].ToString().Trim(),Session["wzcontdrafter"].ToString(),ref alist,ref rolelist);
 			if(alist.Count==0)
 			{
+				rule.Dispose();
 				recrule.Dispose();
 				Response.Write("下一状态没有成员");
 				Response.End();
@@ -136,6 +143,8 @@ namespace WelteLio.Vote
 			catch
 			{
 				recrule.RollbackTrans();
+				rule.Dispose();
+				recrule.Dispose();
 				Response.Write("更新失败");
 				Response.End();
 			}

@@ -67,6 +67,8 @@ namespace SqlServerStandIn
 		public static string Translate(string sql)
 		{
 			sql=Regex.Replace(sql,@"\bCONVERT\s*\(\s*int\s*,","convert_int(",RegexOptions.IgnoreCase);
+			// Table lock hints: a transaction here already holds the write lock from its start.
+			sql=Regex.Replace(sql,@"\bWITH\s*\(\s*(UPDLOCK|HOLDLOCK)[\w\s,]*\)","",RegexOptions.IgnoreCase);
 			Match top=Regex.Match(sql,@"^\s*select\s+top\s+(\d+)\s+",RegexOptions.IgnoreCase);
 			if(top.Success)
 				sql="select "+sql.Substring(top.Length)+" limit "+top.Groups[1].Value;

@@ -34,7 +34,7 @@ namespace WelteLio.Tests
 		}
 
 		[Fact]
-		public void FilesThatAreNotWordDocumentsAreRefused()
+		public void FilesThatAreNotWordDocumentsAreRefusedAndAFailedSaveIsReported()
 		{
 			Browser b=site.Login("drafter1");
 			b.Get("/draw/ffbdraw.aspx");
@@ -45,6 +45,20 @@ namespace WelteLio.Tests
 			answer=b.PostBack(new Dictionary<string,string>{["ContName"]="太大",["ContType"]="采购合同",["Button1"]="保存"},
 				new Dictionary<string,(string,byte[])>{["MainFile"]=("big.doc",Jobs.Doc(2*1024*1024+1)),["AppFile1"]=("",new byte[0])});
 			Assert.StartsWith("正本必须小于2M",answer);
+			// The title column holds 200 characters: the save fails and is rolled back.
+			Assert.Null(Jobs.NewDocument(b,new string('长',201)));
+			Assert.StartsWith("更新失败",b.Text);
+		}
+
+		[Fact]
+		public void DraftsMadeAtTheSameMomentGetNumbersOfTheirOwn()
+		{
+			Browser[] drafters={site.Login("drafter1"),site.Login("drafter2")};
+			for(int round=0;round<3;round++)
+			{
+				string[] numbers=Task.WhenAll(drafters.Select(b=>Task.Run(()=>Jobs.NewDocument(b,"同时起草",main:Jobs.Doc(2*1024*1024))))).Result;
+				Assert.NotEqual(numbers[0],numbers[1]);
+			}
 		}
 
 		[Fact]
@@ -120,6 +134,8 @@ namespace WelteLio.Tests
 			b.Get("/draw/Draw.aspx");
 			b.Click(underReview,"撤销");
 			Assert.EndsWith("/canceldraw.aspx",b.Url,StringComparison.OrdinalIgnoreCase);
+			Assert.StartsWith("更新失败",b.PostBack(new Dictionary<string,string>{["TextBox1"]=new string('长',2001),["Button1"]="撤销"}));
+			b.Get("canceldraw.aspx");
 			b.PostBack(new Dictionary<string,string>{["TextBox1"]="不再需要",["Button1"]="撤销"});
 			b.Click(underReview,"浏览");
 			b.Get("AllMark.aspx");

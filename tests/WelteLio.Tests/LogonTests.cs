@@ -58,5 +58,15 @@ namespace WelteLio.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void PagesOpenedWithoutASessionAskForALoginAgain()
+		{
+			Browser b=new Browser(site.BaseUrl);
+			foreach(string page in new[]{"/draw/main.aspx","/vote/Main.aspx","/final/Main.aspx","/query/main.aspx","/browse/AllMark.aspx"})
+				Assert.StartsWith("session已过期",b.Get(page));
+			b.Get("/manage/alterpsw.aspx");
+			Assert.StartsWith("session已过期",b.PostBack(new Dictionary<string,string>{["TextBox1"]="123",["TextBox2"]="456",["TextBox3"]="456",["Button1"]="修改"}));
+		}
 	}
 }

@@ -33,6 +33,12 @@ namespace WelteLio.Tests
 			Assert.Contains("当前角色：定稿员",b.Text);
 			Assert.DoesNotContain("你无权查看该页",b.Get("/final/final.aspx"));
 			Assert.StartsWith("你无权查看该页！",b.Get("/draw/Draw.aspx"));
+
+			// A query role whose weight is not "a" opens nothing, as at login.
+			b=site.Login("zhuanjia2");
+			b.Get("/manage/rolechange.aspx");
+			value=Regex.Match(b.Text,"<option value=\"([^\"]+)\">查阅角色---审阅</option>").Groups[1].Value;
+			Assert.StartsWith("error",b.PostBack(new Dictionary<string,string>{["RoleList"]=value,["Button1"]="切换"}));
 		}
 
 		[Fact]
@@ -47,6 +53,7 @@ namespace WelteLio.Tests
 			Assert.StartsWith("旧密码错误！",Change("bad","456","456"));
 			Assert.StartsWith("新密码和确认新密码不一致",Change("123","456","789"));
 			Assert.StartsWith("修改密码成功！",Change("123","456","456"));
+			Assert.NotEqual("456",site.Read("select password from tusername where username='mishu1'"));
 			Assert.Empty(LoginRoles(site,"mishu1"));
 			Assert.Equal(new[]{"秘书组"},LoginRoles(site,"mishu1","456"));
 			Assert.StartsWith("修改密码成功！",Change("456","123","123"));

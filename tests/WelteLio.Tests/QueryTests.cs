@@ -91,6 +91,29 @@ namespace WelteLio.Tests
 		}
 
 		[Fact]
+		public void TheFilteredWorkQueryPagesThroughTheSameFilter()
+		{
+			Browser drafter=site.Login("drafter2");
+			for(int i=0;i<11;i++)
+			{
+				string contno=Jobs.NewDocument(drafter,"经办分页"+i);
+				Jobs.Submit(drafter,contno,"请审核","100","0.1","2026-01-05","某公司");
+				// Withdrawn again: shenhe2 handled it, yet its review queue stays as it was.
+				drafter.Get("/draw/Draw.aspx");
+				drafter.Click(contno,"撤销");
+				drafter.PostBack(new Dictionary<string,string>{["TextBox1"]="撤回",["Button1"]="撤销"});
+			}
+
+			Browser b=site.Login("shenhe2");
+			List<string> first=Query(b,"WorkQuery.aspx","财务部","所有类型","所有状态");
+			Assert.Equal(10,first.Count);
+			Match page2=Regex.Match(b.Text,"__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">2</a>");
+			b.PostBack(new Dictionary<string,string>{["__EVENTTARGET"]=page2.Groups[1].Value,["__EVENTARGUMENT"]=""});
+			Assert.NotEmpty(b.Numbers());
+			Assert.Empty(b.Numbers().Intersect(first));
+		}
+
+		[Fact]
 		public void APageOutsideTheRolesFramesIsRefused()
 		{
 			Assert.StartsWith("你无权查看该页！",site.Login("drafter1").Get("/query/mainquery.aspx"));

@@ -81,6 +81,10 @@ namespace WelteLio.Tests
 			Assert.DoesNotContain("请补充",b.Text);
 			b.Get("AllMark.aspx");
 			Assert.Contains("轮次：2;",b.Text);
+
+			// The second round's yes is recorded beside the first round's no, not over it.
+			Jobs.Review(site,"shenhe1",contno,"同意");
+			Assert.Equal("0,1",site.Read("select group_concat(viewres) from (select viewres from tworkrec where contno='"+contno+"' and conductor='shenhe1' order by viewres)"));
 		}
 
 		[Fact]

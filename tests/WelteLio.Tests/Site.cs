@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace WelteLio.Tests
@@ -37,6 +38,14 @@ namespace WelteLio.Tests
 				}
 			}
 			throw new InvalidOperationException("start.sh did not start the site:\n"+output+errors.Result);
+		}
+
+		/// <summary>One value read straight from the stand-in's database file, for what no page shows.</summary>
+		public string Read(string sql)
+		{
+			using SqliteConnection c=new SqliteConnection("Data Source="+Path.Combine(dataDir,"welte.db")+";Pooling=False");
+			c.Open();
+			return Convert.ToString(new SqliteCommand(sql,c).ExecuteScalar());
 		}
 
 		public Browser Login(string user,string role=null,string password="123")
