@@ -29,7 +29,12 @@ namespace WelteLio.BusinessRule
 		{
 			byte[] salt=new byte[8];
 			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(salt);
-			return "pbkdf2$"+System.Convert.ToBase64String(salt)+"$"+System.Convert.ToBase64String(new System.Security.Cryptography.Rfc2898DeriveBytes(password,salt,10000).GetBytes(20));
+			return "pbkdf2$"+System.Convert.ToBase64String(salt)+"$"+Digest(password,salt);
+		}
+
+		private string Digest(string password,byte[] salt)
+		{
+			return System.Convert.ToBase64String(new System.Security.Cryptography.Rfc2898DeriveBytes(password,salt,10000).GetBytes(20));
 		}
 
 		//口令是否与保存的值相符；不是散列的（早先以明文保存的）照旧直接比较
@@ -38,7 +43,7 @@ namespace WelteLio.BusinessRule
 			string[] parts=stored.Split('$');
 			if(parts.Length!=3 || parts[0]!="pbkdf2")
 				return password==stored;
-			return System.Convert.ToBase64String(new System.Security.Cryptography.Rfc2898DeriveBytes(password,System.Convert.FromBase64String(parts[1]),10000).GetBytes(20))==parts[2];
+			return Digest(password,System.Convert.FromBase64String(parts[1]))==parts[2];
 		}
 
 
